@@ -60,13 +60,13 @@ public partial class MainWindow : Window
 
         try
         {
-            double paperWidthMm = MmToDip(ViewModel.PaperWidth);
-            double paperHeightMm = MmToDip(ViewModel.PaperHeight);
+            double paperWidthDip = MmToDip(ViewModel.PaperWidth);
+            double paperHeightDip = MmToDip(ViewModel.PaperHeight);
             try
             {
                 // 1. 現在のプリンター設定(OSの設定)ではなく、コードで生成した用紙情報を強制的に適用
                 var ticket = pd.PrintTicket.Clone();
-                ticket.PageMediaSize = new System.Printing.PageMediaSize(paperWidthMm, paperHeightMm);
+                ticket.PageMediaSize = new System.Printing.PageMediaSize(paperWidthDip, paperHeightDip);
 
                 // 2. プリンターに設定を渡して、受け入れられるか確認だけしてもらう
                 var result = pd.PrintQueue.MergeAndValidatePrintTicket(pd.PrintTicket, ticket);
@@ -116,8 +116,8 @@ public partial class MainWindow : Window
                 return;
             }
             // 6. このプリンターが許可している「最大」の印刷可能領域を取得
-            var printableAreaWidth = capabilities.PageImageableArea.OriginWidth;
-            var printableAreaHeight = capabilities.PageImageableArea.OriginHeight;
+            var printableAreaOriginX = capabilities.PageImageableArea.OriginWidth;
+            var printableAreaOriginY = capabilities.PageImageableArea.OriginHeight;
             var printableAreaExtentWidth = capabilities.PageImageableArea.ExtentWidth;
             var printableAreaExtentHeight = capabilities.PageImageableArea.ExtentHeight;
 
@@ -164,8 +164,8 @@ public partial class MainWindow : Window
             double offsetY = MmToDip(ViewModel.PrintOffsetY);
 
             // 描画開始位置(Printer origin + Margin + Offset)
-            double renderX = printableAreaWidth + marginL + offsetX;
-            double renderY = printableAreaHeight + marginT + offsetY;
+            double renderX = printableAreaOriginX + marginL + offsetX;
+            double renderY = printableAreaOriginY + marginT + offsetY;
 
             // 6. 最終確認
             if ((MessageBox.Show(
@@ -188,8 +188,8 @@ public partial class MainWindow : Window
                 return; // ユーザーがキャンセルした場合は中断
             }
 
-            if (renderX + renderWidth > printableAreaWidth + printableAreaExtentWidth ||
-                renderY + renderHeight > printableAreaHeight + printableAreaExtentHeight)
+            if (renderX + renderWidth > printableAreaOriginX + printableAreaExtentWidth ||
+                renderY + renderHeight > printableAreaOriginY + printableAreaExtentHeight)
             {
                 if (MessageBox.Show(
                     "コンテンツが印刷可能領域を超えている可能性があります。続行しますか？",
@@ -210,8 +210,8 @@ public partial class MainWindow : Window
 
             var fixedPage = new FixedPage
             {
-                Width = paperWidthMm,
-                Height = paperHeightMm
+                Width = paperWidthDip,
+                Height = paperHeightDip
             };
             fixedPage.Children.Add(image);
             FixedPage.SetLeft(image, renderX);
