@@ -20,7 +20,7 @@ public partial class MainWindow : Window
     public SettingsViewModel ViewModel { get; set; }
     public ObservableCollection<TemplateItem> Templates { get; set; }
 
-    private bool _isUpdatingFromUi = false; // 双方向バインディング用
+    private bool _isLoadingSettings = false; // 設定の読み込み中はtrue
 
     public MainWindow()
     {
@@ -233,7 +233,7 @@ public partial class MainWindow : Window
 
     private void PrintPreviewArea_SizeChanged(object sender, SizeChangedEventArgs e)
     {
-        if (ViewModel == null || _isUpdatingFromUi || sender is not FrameworkElement preview || !ViewModel.IsAutoHeight || preview.ActualHeight == 0) return;
+        if (ViewModel == null || _isLoadingSettings || sender is not FrameworkElement preview || !ViewModel.IsAutoHeight || preview.ActualHeight == 0) return;
 
         // プレビューエリアの実際の高さ(DIP)をmmに変換
         double previewHeightMm = DipToMm(preview.ActualHeight);
@@ -273,7 +273,7 @@ public partial class MainWindow : Window
 
                 // ViewModelを作成し、各値をセット
                 ViewModel = new SettingsViewModel();
-                _isUpdatingFromUi = true; // 読み込み中の自動更新を抑止
+                _isLoadingSettings = true; // 読み込み中の自動更新を抑止
 
                 // 各プロパティにデータをセット
                 ViewModel.PaperWidth = settings.PaperWidth;
@@ -300,7 +300,7 @@ public partial class MainWindow : Window
 
                 ViewModel.UseStrictDriverCompatibility = settings.UseStrictDriverCompatibility;
 
-                _isUpdatingFromUi = false; // ロード完了
+                _isLoadingSettings = false; // ロード完了
             }
             catch (Exception ex)
             {
