@@ -66,7 +66,7 @@ public partial class MainWindow : Window
             {
                 // 1. 現在のプリンター設定(OSの設定)ではなく、コードで生成した用紙情報を強制的に適用
                 var ticket = pd.PrintTicket.Clone();
-                ticket.PageMediaSize = new System.Printing.PageMediaSize(paperWidthDip, paperHeightDip);
+                ticket.PageMediaSize = new PageMediaSize(paperWidthDip, paperHeightDip);
 
                 // 2. プリンターに設定を渡して、受け入れられるか確認だけしてもらう
                 var result = pd.PrintQueue.MergeAndValidatePrintTicket(pd.PrintTicket, ticket);
@@ -75,8 +75,8 @@ public partial class MainWindow : Window
                 if (ViewModel.UseStrictDriverCompatibility)
                 {
                     // --- 高機能ドライバ互換モード ---
-                    if (result.ConflictStatus == System.Printing.ConflictStatus.NoConflict ||
-                        result.ConflictStatus == System.Printing.ConflictStatus.ConflictResolved)
+                    if (result.ConflictStatus == ConflictStatus.NoConflict ||
+                        result.ConflictStatus == ConflictStatus.ConflictResolved)
                     {
                         // 成功: 受け入れられた通りの設定（調整後の値）を使用する
                         pd.PrintTicket = result.ValidatedPrintTicket;
@@ -85,7 +85,7 @@ public partial class MainWindow : Window
                     {
                         // 失敗: 互換モードなので、警告を出す
                         MessageBox.Show(
-                            $"指定された用紙サイズをプリンターが受け入れませんでした。(互換モード)",
+                            "指定された用紙サイズをプリンターが受け入れませんでした。(互換モード)",
                             "印刷設定エラー",
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
@@ -95,7 +95,7 @@ public partial class MainWindow : Window
                 {
                     // --- 汎用ドライバモード（従来の動作） ---
                     // 受け入れられなくてもプリンターのデフォルト設定で進める
-                    if (result.ConflictStatus == System.Printing.ConflictStatus.NoConflict)
+                    if (result.ConflictStatus == ConflictStatus.NoConflict)
                     {
                         pd.PrintTicket = result.ValidatedPrintTicket;
                     }
@@ -168,7 +168,7 @@ public partial class MainWindow : Window
             double renderY = printableAreaOriginY + marginT + offsetY;
 
             // 6. 最終確認
-            if ((MessageBox.Show(
+            if (MessageBox.Show(
                 $"""
                 --- 印刷設定の最終確認 ---
                 
@@ -183,7 +183,7 @@ public partial class MainWindow : Window
                 この内容で印刷を続行しますか？
                 (この後にシステム警告が出ても、印刷が正常なら無視して構いません)
                 """
-                , "最終確認", MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.OK))
+                , "最終確認", MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.OK)
             {
                 return; // ユーザーがキャンセルした場合は中断
             }
@@ -255,7 +255,7 @@ public partial class MainWindow : Window
     // 
     private string GetSettingsFilePath()
     {
-        string? exePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+        string? exePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
         return Path.Combine(exePath, "settings.json");
     }
     // 
