@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Printing; // PrintQueueを取得するために追加
+using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -36,7 +36,7 @@ public partial class MainWindow : Window
 
     // mmをDIP(Device Independent Pixel)に変換するヘルパーメソッド
     private static double MmToDip(double mm) => mm * 96.0 / 25.4;
-    // DIPをmmに変換するヘルパーメソッドを追加 
+    // DIPをmmに変換するヘルパーメソッド
     private static double DipToMm(double dip) => dip * 25.4 / 96.0;
 
     private void PrintButton_Click(object sender, RoutedEventArgs e)
@@ -64,14 +64,14 @@ public partial class MainWindow : Window
             double paperHeightDip = MmToDip(ViewModel.PaperHeight);
             try
             {
-                // 1. 現在のプリンター設定(OSの設定)ではなく、コードで生成した用紙情報を強制的に適用
+                // 現在のプリンター設定(OSの設定)ではなく、コードで生成した用紙情報を強制的に適用
                 var ticket = pd.PrintTicket.Clone();
                 ticket.PageMediaSize = new PageMediaSize(paperWidthDip, paperHeightDip);
 
-                // 2. プリンターに設定を渡して、受け入れられるか確認だけしてもらう
+                // プリンターに設定を渡して、受け入れられるか確認だけしてもらう
                 var result = pd.PrintQueue.MergeAndValidatePrintTicket(pd.PrintTicket, ticket);
 
-                // 3. 互換モードのチェックを追加
+                // 互換モードのチェック
                 if (ViewModel.UseStrictDriverCompatibility)
                 {
                     // --- 高機能ドライバ互換モード ---
@@ -108,20 +108,20 @@ public partial class MainWindow : Window
                 MessageBox.Show($"用紙サイズの設定中にエラーが発生しました: {ex.Message}", "印刷設定エラー", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            // 5. 有効になった設定（ユーザーが高機能ドライバで設定した値）を取得
+            // 有効になった設定（ユーザーが高機能ドライバで設定した値）を取得
             PrintCapabilities capabilities = pd.PrintQueue.GetPrintCapabilities(pd.PrintTicket);
             if (capabilities?.PageImageableArea == null)
             {
                 MessageBox.Show("プリンターから印刷可能領域を取得できませんでした。", "印刷エラー", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            // 6. このプリンターが許可している「最大」の印刷可能領域を取得
+            // このプリンターが許可している「最大」の印刷可能領域を取得
             var printableAreaOriginX = capabilities.PageImageableArea.OriginWidth;
             var printableAreaOriginY = capabilities.PageImageableArea.OriginHeight;
             var printableAreaExtentWidth = capabilities.PageImageableArea.ExtentWidth;
             var printableAreaExtentHeight = capabilities.PageImageableArea.ExtentHeight;
 
-            // 7. 印刷コンテンツのサイズを、UIから直接取得
+            // 印刷コンテンツのサイズを、UIから直接取得
             elementToPrint.UpdateLayout();
             
             // contentWidthInDip (印刷するコンテンツ全体の幅) を印刷したい用紙サイズから計算
@@ -167,7 +167,7 @@ public partial class MainWindow : Window
             double renderX = printableAreaOriginX + marginL + offsetX;
             double renderY = printableAreaOriginY + marginT + offsetY;
 
-            // 6. 最終確認
+            // 最終確認
             if (MessageBox.Show(
                 $"""
                 --- 印刷設定の最終確認 ---
